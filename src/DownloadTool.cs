@@ -9,7 +9,7 @@ using System.Data.SQLite;
 using System.Diagnostics;
 using System.Xml;
 
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using ICSharpCode.SharpZipLib.Zip;
 
 namespace Update
@@ -189,18 +189,18 @@ namespace Update
                 {
                     if (Directory.Exists(file))//只有目录才运行 
                     {
-                        string path = dstdir + "\\" + file.Substring(file.LastIndexOf("\\") + 1);
+                        string path = dstdir + "\\" + file.Substring(file.LastIndexOf(Path.DirectorySeparatorChar) + 1);
                         if (!Directory.Exists(path))
                         {
                             Directory.CreateDirectory(path);
                         }
-                        CopyDir(file, dstdir + file.Substring(file.LastIndexOf("\\")));
+                        CopyDir(file, dstdir + file.Substring(file.LastIndexOf(Path.DirectorySeparatorChar)));
 
                     }
                     else
                     {
                         //否则直接copy文件,true覆盖
-                        System.IO.File.Copy(file, dstdir + file.Substring(file.LastIndexOf("\\")), true);
+                        System.IO.File.Copy(file, dstdir + file.Substring(file.LastIndexOf(Path.DirectorySeparatorChar)), true);
 
                     }
                 }
@@ -229,7 +229,7 @@ namespace Update
             {
                 return ;
             }
-            string[] AppconfigStrings = app.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] AppconfigStrings = app.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
             XmlDocument xmlconfig = new XmlDocument();
             xmlconfig.Load(AppDomain.CurrentDomain.BaseDirectory + "\\SEM4008.exe.config");
             XmlNode rootnode = xmlconfig.SelectSingleNode("//appSettings");
