@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 
@@ -35,7 +34,7 @@ namespace Update
 		{
 			List<string> lines = new List<string>(File.Exists(path) ? File.ReadAllLines(path) : new string[0]);
 			int end;
-			int index = Find(lines.ToArray(), section, key, out end);
+			int index = Find(lines, section, key, out end);
 			if (index >= 0)
 			{
 				lines[index] = key + "=" + value;
@@ -55,11 +54,11 @@ namespace Update
 		/// <summary>
 		/// 查找键所在行,没有时返回-1;end为该节最后一个非空行之后的位置,节不存在时为-1
 		/// </summary>
-		private static int Find(string[] lines, string section, string key, out int end)
+		private static int Find(IList<string> lines, string section, string key, out int end)
 		{
 			end = -1;
 			bool inSection = false;
-			for (int i = 0; i < lines.Length; i++)
+			for (int i = 0; i < lines.Count; i++)
 			{
 				string text = lines[i].Trim();
 				if (text.StartsWith("[") && text.EndsWith("]"))
