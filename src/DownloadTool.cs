@@ -32,8 +32,10 @@ namespace Update
             {
                 Directory.CreateDirectory(savepath);
             }
-            WebClient client = new WebClient();
-            client.DownloadFile(url, savepath + "/" + LocalModel.UpdateFile);
+            using (WebClient client = new WebClient())
+            {
+                client.DownloadFile(url, savepath + "/" + LocalModel.UpdateFile);
+            }
             UpdateModel update = new UpdateModel(savepath + "/" + LocalModel.UpdateFile);
         }
 
@@ -206,6 +208,7 @@ namespace Update
                 }
                 catch
                 {
+                    throw;
                 }
             }
         }
@@ -267,6 +270,7 @@ namespace Update
             }
             catch
             {
+                throw;
             }
         }
 
@@ -297,6 +301,10 @@ namespace Update
             catch (Exception e)
             {
                 throw e;
+            }
+            finally
+            {
+                conn.Close();
             }
             return builder;
         }
@@ -350,6 +358,7 @@ namespace Update
                 if (item.ProcessName== "SEM4008")
                 {
                     item.Kill();
+                    item.WaitForExit();
                     item.Close();
                 }
             }
@@ -369,7 +378,7 @@ namespace Update
             for (int i = 0; i < sr.Length; i++)  //从前往后按主次比较  依次为 服务器-客户端
             {
                 int temp1 = int.Parse(sr[i]);
-                int temp2 = int.Parse(lr[i]);
+                int temp2 = i < lr.Length ? int.Parse(lr[i]) : 0;
                 //判断为新版本
                 if (temp1 > temp2) { b = true; break; }
                 if (temp1 < temp2) { break; }

@@ -106,7 +106,7 @@ namespace Update.Tests
                 conn.Open();
                 new SQLiteCommand("create table UpdateSQL(VerNo, Sqlstr)", conn).ExecuteNonQuery();
                 SQLiteCommand insert = new SQLiteCommand("insert into UpdateSQL values(@verno, @sqlstr)", conn);
-                foreach (var row in new[] { Tuple.Create(101, "create table if not exists T(a);"), Tuple.Create(102, "insert into T default values;"), Tuple.Create(200, "drop table T;") })
+                foreach (var row in new[] { Tuple.Create(101, "create table T(a);"), Tuple.Create(102, "insert into T default values;"), Tuple.Create(200, "drop table T;") })
                 {
                     insert.Parameters.Clear();
                     insert.Parameters.AddWithValue("@verno", row.Item1);
@@ -140,25 +140,35 @@ namespace Update.Tests
                 form.Controls.Add(label);
                 form.Show();
                 DownloadTool.DownloadFile(bar, label);
+
+                Assert.Equal("root", File.ReadAllText(InstallDir + "root.txt"));
+                Assert.Equal("sub", File.ReadAllText(InstallDir + "sub/file.txt"));
+                XmlDocument config = new XmlDocument();
+                config.Load(InstallDir + "SEM4008.exe.config");
+                Assert.Equal("new", config.SelectSingleNode("//add[@key='Server']/@value").Value);
+                Assert.Equal("81", config.SelectSingleNode("//add[@key='Port']/@value").Value);
+                Assert.Equal(1L, CountT());
+                Assert.Equal("1.0.2", LocalModel.LocalVersion);
+                Assert.False(Directory.Exists(InstallDir + LocalModel.LocalFolder));
+                Assert.True(main.WaitForExit(5000));
+
+                //SqlStr 为 "0" 时不执行 SQL
+                LocalModel.LocalVersion = "1.0.0";
+                UpdateModel._sqlstr = "0";
+                DownloadTool.ApplySQL();
+                Assert.Equal(1L, CountT());
+
+                //SQL 执行失败(表 T 已存在)或文件被占用时升级失败,不记录新版本号
+                UpdateModel._sqlstr = "1";
+                Directory.CreateDirectory(InstallDir + LocalModel.LocalFolder);
+                Assert.ThrowsAny<SQLiteException>(() => DownloadTool.DownloadFile(bar, label));
+                using (File.Open(InstallDir + "root.txt", FileMode.Open, FileAccess.Read, FileShare.None))
+                {
+                    Assert.Throws<IOException>(() => DownloadTool.DownloadFile(bar, label));
+                }
+                Assert.Equal("1.0.0", LocalModel.LocalVersion);
             }
             File.Delete(zip);
-
-            Assert.Equal("root", File.ReadAllText(InstallDir + "root.txt"));
-            Assert.Equal("sub", File.ReadAllText(InstallDir + "sub/file.txt"));
-            XmlDocument config = new XmlDocument();
-            config.Load(InstallDir + "SEM4008.exe.config");
-            Assert.Equal("new", config.SelectSingleNode("//add[@key='Server']/@value").Value);
-            Assert.Equal("81", config.SelectSingleNode("//add[@key='Port']/@value").Value);
-            Assert.Equal(1L, CountT());
-            Assert.Equal("1.0.2", LocalModel.LocalVersion);
-            Assert.False(Directory.Exists(InstallDir + LocalModel.LocalFolder));
-            Assert.True(main.WaitForExit(5000));
-
-            //SqlStr 为 "0" 时不执行 SQL
-            LocalModel.LocalVersion = "1.0.0";
-            UpdateModel._sqlstr = "0";
-            DownloadTool.ApplySQL();
-            Assert.Equal(1L, CountT());
         }
 
         static long CountT()
