@@ -93,7 +93,7 @@ namespace Update
                 st.Dispose();
                 myrp.Close();
 
-                killThread(); //开始升级
+                KillMainProcess(); //开始升级
 
                 UnZip(tempFile, label1); //解压
                 CopyFiles(label1); //复制文件
@@ -346,7 +346,7 @@ namespace Update
         /// 结束主程序进程
         /// </summary>
         /// <returns></returns>
-        private static void killThread()
+        private static void KillMainProcess()
         {
             Process[] argpro = Process.GetProcesses();
             if (argpro==null ||argpro.Length<=0)
