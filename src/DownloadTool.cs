@@ -42,10 +42,10 @@ namespace Update
         //================================
         // * 函数名：DownloadFile             
         // * 函数描述：下载文件
-        // * 输入参数：porg-进度条、label1-进度文本
+        // * 输入参数：progressBar-进度条、progressLabel-进度文本
         // * 返回值：无
         //================================
-        public static void DownloadFile(ProgressBar porg, Label label1)
+        public static void DownloadFile(ProgressBar progressBar, Label progressLabel)
         {
             float percent = 0;
             try
@@ -53,11 +53,11 @@ namespace Update
                 HttpWebRequest Myrq = (HttpWebRequest)HttpWebRequest.Create(UpdateModel._releasefile);
                 HttpWebResponse myrp = (HttpWebResponse)Myrq.GetResponse();
                 long totalBytes = myrp.ContentLength;
-                if (porg != null)
+                if (progressBar != null)
                 {
-                    porg.BeginInvoke((MethodInvoker)delegate
+                    progressBar.BeginInvoke((MethodInvoker)delegate
                     {
-                        porg.Maximum = (int)totalBytes;
+                        progressBar.Maximum = (int)totalBytes;
                     });
                 }
                 Stream st = myrp.GetResponseStream();
@@ -71,18 +71,18 @@ namespace Update
                     totaldownloadedbytes = osize + totaldownloadedbytes;
                     Application.DoEvents();
                     so.Write(by, 0, osize);
-                    if (porg != null)
+                    if (progressBar != null)
                     {
-                        porg.BeginInvoke((MethodInvoker)delegate
+                        progressBar.BeginInvoke((MethodInvoker)delegate
                         {
-                            porg.Value = (int)totaldownloadedbytes;
+                            progressBar.Value = (int)totaldownloadedbytes;
                         });
                     }
                     osize = st.Read(by, 0, (int)by.Length);
                     percent = (float)Math.Round((float)totaldownloadedbytes / (float)totalBytes * 100, 0);
-                    label1.BeginInvoke((MethodInvoker)delegate
+                    progressLabel.BeginInvoke((MethodInvoker)delegate
                     {
-                        label1.Text = "当前下载进度：" + percent + "%";
+                        progressLabel.Text = "当前下载进度：" + percent + "%";
                     });
                     Application.DoEvents();
 
@@ -95,8 +95,8 @@ namespace Update
 
                 KillMainProcess(); //开始升级
 
-                UnZip(tempFile, label1); //解压
-                CopyFiles(label1); //复制文件
+                UnZip(tempFile, progressLabel); //解压
+                CopyFiles(progressLabel); //复制文件
                 ApplyAppconfig(); //应用AppconfigStr
                 ApplySQL(); //应用SQL
                 //更新版本号
@@ -109,13 +109,13 @@ namespace Update
             }
         }
 
-        public static void UnZip(string ZipFilePath, Label label2)
+        public static void UnZip(string ZipFilePath, Label progressLabel)
         {
 
             if (!File.Exists(ZipFilePath)) { return; }            //检查压缩文件是否存在
-            label2.BeginInvoke((MethodInvoker)delegate
+            progressLabel.BeginInvoke((MethodInvoker)delegate
             {
-                label2.Text = "正在解压";
+                progressLabel.Text = "正在解压";
             });
 
             ZipInputStream s = new ZipInputStream(File.OpenRead(ZipFilePath));
@@ -213,15 +213,15 @@ namespace Update
             }
         }
 
-        public static void CopyFiles(Label label2)
+        public static void CopyFiles(Label progressLabel)
         {
             string srcdir = AppDomain.CurrentDomain.BaseDirectory + "\\" + LocalModel.LocalFolder + "\\SEM4008";
 
             string dstdir = AppDomain.CurrentDomain.BaseDirectory;
             if (!Directory.Exists(srcdir)) { return; }   //检查目录是否存在
-            label2.BeginInvoke((MethodInvoker)delegate
+            progressLabel.BeginInvoke((MethodInvoker)delegate
             {
-                label2.Text = "正在升级";
+                progressLabel.Text = "正在升级";
             });
             CopyDir(srcdir, dstdir);
         }
