@@ -372,18 +372,18 @@ namespace Update
         /// <returns></returns>
         public static bool CheckNeedUpdate(string ReleaseVersion)
         {
-            bool b = false;
-            string[] sr = ReleaseVersion.Split('.');
-            string[] lr = LocalModel.LocalVersion.Split('.');
-            for (int i = 0; i < sr.Length; i++)  //从前往后按主次比较  依次为 服务器-客户端
+            bool isNew = false;
+            string[] releaseParts = ReleaseVersion.Split('.');
+            string[] localParts = LocalModel.LocalVersion.Split('.');
+            for (int i = 0; i < releaseParts.Length; i++)  //从前往后按主次比较  依次为 服务器-客户端
             {
-                int temp1 = int.Parse(sr[i]);
-                int temp2 = i < lr.Length ? int.Parse(lr[i]) : 0;
+                int releaseNo = int.Parse(releaseParts[i]);
+                int localNo = i < localParts.Length ? int.Parse(localParts[i]) : 0;
                 //判断为新版本
-                if (temp1 > temp2) { b = true; break; }
-                if (temp1 < temp2) { break; }
+                if (releaseNo > localNo) { isNew = true; break; }
+                if (releaseNo < localNo) { break; }
             }
-            return b;
+            return isNew;
         }
 
 
