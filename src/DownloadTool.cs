@@ -36,7 +36,7 @@ namespace Update
             {
                 client.DownloadFile(url, savepath + "/" + LocalModel.UpdateFile);
             }
-            UpdateModel update = new UpdateModel(savepath + "/" + LocalModel.UpdateFile);
+            new UpdateModel(savepath + "/" + LocalModel.UpdateFile);
         }
 
         //================================
@@ -65,7 +65,7 @@ namespace Update
                 Stream so = new System.IO.FileStream(tempFile, System.IO.FileMode.Create);
                 long totaldownloadedbytes = 0;
                 byte[] by = new byte[1024];
-                int osize = st.Read(by, 0, (int)by.Length);
+                int osize = st.Read(by, 0, by.Length);
                 while (osize > 0)
                 {
                     totaldownloadedbytes = osize + totaldownloadedbytes;
@@ -78,8 +78,8 @@ namespace Update
                             progressBar.Value = (int)totaldownloadedbytes;
                         });
                     }
-                    osize = st.Read(by, 0, (int)by.Length);
-                    percent = (float)Math.Round((float)totaldownloadedbytes / (float)totalBytes * 100, 0);
+                    osize = st.Read(by, 0, by.Length);
+                    percent = (float)Math.Round((float)totaldownloadedbytes / totalBytes * 100, 0);
                     progressLabel.BeginInvoke((MethodInvoker)delegate
                     {
                         progressLabel.Text = "当前下载进度：" + percent + "%";
@@ -148,7 +148,7 @@ namespace Update
                         try
                         {
                             int size = 2048;
-                            byte[] data = new byte[2048];
+                            byte[] data = new byte[size];
                             while (true)
                             {
                                 size = s.Read(data, 0, data.Length);

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using Update;
-
 namespace Update
 {
     static class Program
